@@ -24,11 +24,9 @@ namespace JallaVio
         public static string DOWNLOAD_SITE_ROOT = Path.Combine(DOWNLOAD_ROOT, "Site");
         /// <summary>
         /// The term file root sits beside the startup folder, under its parent: everything before
-        /// the last backslash of the startup path, plus UpgSvr\TermFile. A startup path with no
-        /// backslash makes LastIndexOf return -1, and Substring then throws while this class is
-        /// first initialised.
+        /// the last directory separator of the startup path, plus UpgSvr\TermFile.
         /// </summary>
-        public static string DOWNLOAD_TERM_ROOT = Path.Combine(Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf(@"\")), @"UpgSvr\TermFile");
+        public static string DOWNLOAD_TERM_ROOT = Path.Combine(Application.StartupPath.Substring(0, Application.StartupPath.LastIndexOf(Path.DirectorySeparatorChar)), @"UpgSvr\TermFile");
         public static string POLICY_FILE = Path.Combine(Application.StartupPath, "Policy.cfg");
         public static string LOG_ROOT = Path.Combine(Application.StartupPath, "log");
         public static string TERM_CONFIG = Path.Combine(Application.StartupPath, "Term.ini");

@@ -64,11 +64,10 @@ namespace JallaVio
 
         private static byte[] PasswordToKey(byte[] password)
         {
-            byte[] salt = new Byte[8];
-
-            PasswordDeriveBytes pdb = new PasswordDeriveBytes(password, null);
-            //根据安全字符串、salt产生满足指定加密算法的密钥
-            return pdb.CryptDeriveKey("RC2", "MD5", 40, salt);
+            //40 位 RC2 密钥：安全字符串 MD5 散列的前 5 个字节（与 CryptDeriveKey 所得相同，但不依赖 CAPI）
+            byte[] key = new byte[5];
+            Array.Copy(MD5.Create().ComputeHash(password), key, key.Length);
+            return key;
         }
 
         /// <summary> 

@@ -89,25 +89,26 @@ namespace JallaVio
                 OnFoundHighVersion(this, ex);
 
                 // 从URL读取更新策略
-                StreamReader sr = new StreamReader(WebRequest.Create(Common.SiteServerURL + "?Key=" + Crypto.Encrypt(siteId) + "&v=" + iProducts + "&os=" + Common.GetOSVersion()).GetResponse().GetResponseStream());
-               
-                if (!sr.EndOfStream)
+                using (StreamReader sr = new StreamReader(WebRequest.Create(Common.SiteServerURL + "?Key=" + Crypto.Encrypt(siteId) + "&v=" + iProducts + "&os=" + Common.GetOSVersion()).GetResponse().GetResponseStream()))
                 {
-                    string siteResult = sr.ReadToEnd();
-                    DataTable dtUpdatePolicy = Common.EncXmlStringToDataTable(siteResult);
-
-                    if (dtUpdatePolicy != null)
+                    if (!sr.EndOfStream)
                     {
-                        // 确定是否更新
-                        CompareToCurrVersion(dtUpdatePolicy);
-                       
-                        // 保存策略文件
-                        File.WriteAllText(Common.POLICY_FILE, siteResult);
-                        
-                    }
+                        string siteResult = sr.ReadToEnd();
+                        DataTable dtUpdatePolicy = Common.EncXmlStringToDataTable(siteResult);
 
-                    ex.Status = HCArguments.StatusEnum.None;
-                    OnFoundHighVersion(this, ex);
+                        if (dtUpdatePolicy != null)
+                        {
+                            // 确定是否更新
+                            CompareToCurrVersion(dtUpdatePolicy);
+                       
+                            // 保存策略文件
+                            File.WriteAllText(Common.POLICY_FILE, siteResult);
+                        
+                        }
+
+                        ex.Status = HCArguments.StatusEnum.None;
+                        OnFoundHighVersion(this, ex);
+                    }
                 }
 
             }
@@ -121,8 +122,11 @@ namespace JallaVio
             finally
             {
                 ScanUpdateTimer.Start();
-                ex.Status = HCArguments.StatusEnum.None;
-                OnFoundHighVersion(this, ex);
+                if (ex.Status != HCArguments.StatusEnum.Error)
+                {
+                    ex.Status = HCArguments.StatusEnum.None;
+                    OnFoundHighVersion(this, ex);
+                }
             }
         }
 
@@ -225,7 +229,7 @@ namespace JallaVio
                     //通知界面描述观察终端当前版本与服务器端更新范围
                     if (CompareTermVersion(productName, lowVersion))
                     {
-                        saveFileFullPath = System.IO.Path.Combine(Common.DOWNLOAD_TERM_ROOT, productName);
+                        saveFileFullPath = System.IO.Path.Combine(System.IO.Path.Combine(Common.DOWNLOAD_TERM_ROOT, productName), highVersion);
                        
                         if (!Directory.Exists(saveFileFullPath))
                         {

@@ -2,19 +2,38 @@
 // loads through ProductInfo (Dll="Security.exe") to learn its version and the site id.
 // It answers from Security.ini beside it (lines Version=... and SiteId=...), and false where
 // the file or the value is missing.
+// Run with a version as its argument, it is the Security package's installer: SiteUpdater runs it
+// from Download\Site\Security\<version>\ under the site program's folder, and it writes that version
+// into the installed Security's Security.ini there, as a real installer changes what the product reports.
 using System.IO;
 using System.Reflection;
 using System.Text;
 
 class Security
 {
-    static void Main()
+    static void Main(string[] args)
     {
+        if (args.Length == 0)
+            return;
+
+        string installed = Path.Combine(Folder, "..", "..", "..", "..", "Security.ini");
+        string[] lines = File.ReadAllLines(installed);
+        for (int i = 0; i < lines.Length; i++)
+        {
+            if (lines[i].StartsWith("Version="))
+                lines[i] = "Version=" + args[0];
+        }
+        File.WriteAllLines(installed, lines);
+    }
+
+    static string Folder
+    {
+        get { return Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location); }
     }
 
     static string SettingsFile
     {
-        get { return Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Security.ini"); }
+        get { return Path.Combine(Folder, "Security.ini"); }
     }
 
     static string ReadSetting(string key)

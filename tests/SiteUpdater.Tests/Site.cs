@@ -1,12 +1,13 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using JallaVio;
 
 namespace SiteUpdater.Tests
 {
     /// <summary>
-    /// 每个测试从发布的 SiteUpdater.cfg 和 Security 的设置文件开始，结束时还原
+    /// 每个测试从发布的 SiteUpdater.cfg、Security 的设置文件和空的下载目录开始，结束时还原设置
     /// </summary>
     public abstract class Site : IDisposable
     {
@@ -16,11 +17,26 @@ namespace SiteUpdater.Tests
         {
             File.WriteAllText(Common.SITE_CONFIG, shippedConfig);
             WriteSecurity("1.0.0.0", "SITE0001");
+            foreach (string file in new[] { Common.TERM_UPDATER_CONFIG, Common.TERM_UPDATER_CONFIG_BACKUP, Common.POLICY_FILE, Common.TERM_CONFIG })
+                File.Delete(file);
+            foreach (string folder in new[] { Common.DOWNLOAD_ROOT, Common.DOWNLOAD_TERM_ROOT })
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
         }
 
         protected static void WriteSecurity(string version, string siteId)
         {
             File.WriteAllText(Path.Combine(Application.StartupPath, "Security.ini"), "Version=" + version + "\nSiteId=" + siteId + "\n");
+        }
+
+        protected static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        protected static DataGridView Grid(Form form, string name)
+        {
+            return (DataGridView)Field(form, name);
         }
 
         public virtual void Dispose()

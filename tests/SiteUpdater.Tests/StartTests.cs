@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using JallaVio;
 using Xunit;
@@ -68,16 +67,6 @@ namespace SiteUpdater.Tests
 
             Assert.DoesNotContain("9123", File.ReadAllText(Common.SITE_CONFIG));
             Assert.Equal("9123", Common.GetConfigItem("LocalPort"));
-        }
-
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        static DataGridView Grid(Form form, string name)
-        {
-            return (DataGridView)Field(form, name);
         }
     }
 }

@@ -155,7 +155,7 @@ namespace JallaVio
                     mpCurrVersion.sComputername = request.QueryString["sComputername"];
                     mpCurrVersion.sMac = request.QueryString["sMac"];
 
-                    string iMp_ProductLists = string.Empty;
+                    string iMp_ProductLists = GetFileList(ipEndPoint, mpCurrVersion);
 
                     LogWriter.WriteLog(LogWriter.LogTypeEnum.DEBUG_LOG, "文件列表：" + iMp_ProductLists);
 

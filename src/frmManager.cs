@@ -338,9 +338,9 @@ namespace JallaVio
                     dgvr.Cells[0].Value = e.ComputerName;
                     dgvr.Cells[1].Value = e.IP;
                     dgvr.Cells[2].Value = e.Mac;
-                    dgvr.Cells[4].Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                    dgvr.Cells[5].Value = "开机";
-                    dgvr.Cells[5].Style.ForeColor = Color.Green;
+                    dgvr.Cells[5].Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    dgvr.Cells[6].Value = "开机";
+                    dgvr.Cells[6].Style.ForeColor = Color.Green;
 
                     // lowVersions is matched to the product names by position. Products with no
                     // column (-1) are skipped.

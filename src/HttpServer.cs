@@ -40,6 +40,7 @@ namespace JallaVio
             {
                 ThreadPool.SetMaxThreads(700, 1000); //设置最大工作线程数     
                 Thread thListener = new Thread(new ThreadStart(Listen));
+                thListener.IsBackground = true;//Mono 下关闭后的 GetContext 不再返回，监听线程不能阻止程序退出
                 thListener.Start();
             }
             else

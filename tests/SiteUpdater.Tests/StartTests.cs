@@ -48,6 +48,22 @@ namespace SiteUpdater.Tests
         }
 
         [Fact]
+        public void TermSettingsEditOnlyPermissionAndRemark()
+        {
+            Common.dsTerminals = new System.Data.DataSet();
+            Common.dsTerminals.Tables.Add("Term").Columns.AddRange(new[] { "终端名称", "IP", "MAC", "升级标志", "备注", "在线时间" }.Select(n => new System.Data.DataColumn(n)).ToArray());
+            Common.dsTerminals.Tables[0].Rows.Add("PC01", "127.0.0.2", "00-11-22-33-44-55", "不允许", "", "2026-12-14 00:00:00");
+
+            using (frmTermUpdateSet form = new frmTermUpdateSet())
+            {
+                form.Show();
+                DataGridView grid = Grid(form, "dgvTermSet");
+                Assert.Equal(1, grid.Rows.Count);
+                Assert.Equal(new[] { "升级标志", "备注" }, grid.Columns.Cast<DataGridViewColumn>().Where(c => !c.ReadOnly).Select(c => c.Name));
+            }
+        }
+
+        [Fact]
         public void ProductInfoFailsForUnknownProductAndMissingDll()
         {
             ProductInfo unknown = new ProductInfo();

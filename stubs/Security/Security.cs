@@ -66,7 +66,7 @@ class Security
 
     public static bool SoftGetDirectory(StringBuilder pszDirectory)
     {
-        pszDirectory.Append(Path.GetDirectoryName(SettingsFile));
+        pszDirectory.Append(Folder);
         return true;
     }
 

@@ -32,7 +32,7 @@ namespace SiteUpdater.Tests
         {
             frmManager started = new frmManager();
             started.Show();
-            WaitFor(() => Field(Field(started, "hs"), "listener") is HttpListener && ((HttpListener)Field(Field(started, "hs"), "listener")).IsListening);
+            WaitFor(() => Field(Field(started, "hs"), "listener") is HttpListener listener && listener.IsListening);
             return started;
         }
 
@@ -140,7 +140,7 @@ namespace SiteUpdater.Tests
             Send(Report);
             WaitFor(() => Row("127.0.0.2") != null);
 
-            typeof(frmManager).GetMethod("saveTerminalListTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Invoke("saveTerminalListTimer_Tick");
             Stop(form);
             Common.dsTerminals = new DataSet();
             using (frmManager next = Start())
@@ -195,7 +195,7 @@ namespace SiteUpdater.Tests
             Row("127.0.0.2").Cells["在线时间"].Value = DateTime.Now.AddMinutes(-6).ToString("yyyy-MM-dd HH:mm:ss");
             Row("127.0.0.3").Cells["在线时间"].Value = DateTime.Now.AddDays(-8).ToString("yyyy-MM-dd HH:mm:ss");
 
-            typeof(frmManager).GetMethod("saveTerminalListTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            Invoke("saveTerminalListTimer_Tick");
 
             Assert.Equal("关机", Row("127.0.0.2").Cells["开机状态"].Value);
             Assert.Null(Row("127.0.0.3"));

@@ -16,7 +16,7 @@ namespace SiteUpdater.Tests
             using (frmManager form = new frmManager())
             {
                 Assert.Equal("1.0.0.0", Common.SelfVersion);
-                Assert.Equal(new[] { "终端名称", "IP", "MAC", "升级标志", "备注", "在线时间", "开机状态", "Clisvc", "Clisvc升级状态" },
+                Assert.Equal(new[] { "终端名称", "IP", "MAC", "升级标志", "备注", "在线时间", "开机状态", "Control", "Control升级状态" },
                     Grid(form, "dgvTermialList").Columns.Cast<DataGridViewColumn>().Select(c => c.Name));
                 Assert.NotNull(Field(form, "hc"));
                 Assert.NotNull(Field(form, "hs"));

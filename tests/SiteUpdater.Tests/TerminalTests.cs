@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -25,6 +26,8 @@ namespace SiteUpdater.Tests
             new Random(7).NextBytes(package);
             Directory.CreateDirectory(Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0"));
             File.WriteAllBytes(Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg"), package);
+            // 扫描后 TermUpdater.cfg 记录的终端产品，表格为它加上列
+            Common.UpdateTermVerInfo(new List<TermInfo> { new TermInfo { ProductName = "Clisvc", HighVersion = "1.1.0.0", FileName = "Clisvc.pkg", FullFileName = Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg") } });
             form = Start();
         }
 

@@ -175,7 +175,7 @@ namespace SiteUpdater.Tests
             byte[] all = FileList("Clisvc;1.1.0.0;Hide;Clisvc.pkg;;1;Clisvc.pkg|UpgCli;2.0.0.0;Display;UpgCli.exe;/S;1;UpgCli.exe");
 
             Assert.Equal(all, Send(report));
-            WaitFor(() => Row("127.0.0.2") != null);
+            WaitFor(() => Row("127.0.0.2") != null && Common.dsTerminals.Tables[0].Rows.Count == 1);
             Assert.Equal(FileList("Clisvc;1.1.0.0;Hide;Clisvc.pkg;;1;Clisvc.pkg"), Send(report));
 
             Row("127.0.0.2").Selected = true;

@@ -700,6 +700,8 @@ namespace JallaVio
             isFinallySave = true;
             SaveTerminalList();
             isRealExit = true;
+            //先从托盘移除图标，消息循环结束后图标的终结器移除不了，程序不能退出
+            notifyIcon1.Visible = false;
             Application.Exit();
         }
 

@@ -205,6 +205,24 @@ namespace SiteUpdater.Tests
             Assert.DoesNotContain("PC02", File.ReadAllText(Common.TERM_CONFIG));
         }
 
+        [Fact]
+        public void ExitFromTheTrayMenuSavesEveryTerminalAsNotAllowed()
+        {
+            Send(Report);
+            WaitFor(() => Row("127.0.0.2") != null && Common.dsTerminals.Tables[0].Rows.Count == 1);
+            Row("127.0.0.2").Selected = true;
+            CloseMessageBoxes();
+            Invoke("tsmiAllow_Click");
+
+            Invoke("tsmiExit_Click");
+
+            Assert.False(((NotifyIcon)Field(form, "notifyIcon1")).Visible);
+
+            DataSet saved = new DataSet();
+            saved.ReadXml(new StringReader(File.ReadAllText(Common.TERM_CONFIG)));
+            Assert.Equal("PC01|不允许", string.Join(";", saved.Tables[0].Rows.Cast<DataRow>().Select(r => r["终端名称"] + "|" + r["升级标志"])));
+        }
+
         void Invoke(string handler)
         {
             typeof(frmManager).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });

@@ -21,11 +21,6 @@ namespace SiteUpdater.Tests
             ((HttpClient)Field(form, "hc")).OnFoundHighVersion += (sender, e) => seen.Add(e.Status + " " + e.ProductName + " " + e.ErrorMsg);
         }
 
-        static string TermPackage
-        {
-            get { return Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg"); }
-        }
-
         static byte[] Served
         {
             get { return File.ReadAllBytes(Path.Combine(Application.StartupPath, "Clisvc.pkg")); }

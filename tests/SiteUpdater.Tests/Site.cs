@@ -24,6 +24,14 @@ namespace SiteUpdater.Tests
                     Directory.Delete(folder, true);
         }
 
+        /// <summary>
+        /// 扫描保存终端升级包的位置：TermFile\产品\版本\文件
+        /// </summary>
+        protected static string TermPackage
+        {
+            get { return Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg"); }
+        }
+
         protected static void WriteSecurity(string version, string siteId)
         {
             File.WriteAllText(Path.Combine(Application.StartupPath, "Security.ini"), "Version=" + version + "\nSiteId=" + siteId + "\n");

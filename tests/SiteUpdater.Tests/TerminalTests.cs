@@ -24,10 +24,10 @@ namespace SiteUpdater.Tests
             Common.dsTerminals = new DataSet();
             Common.XmlStringToEncXmlFile(Common.POLICY_FILE, File.ReadAllText(Path.Combine(Application.StartupPath, "Policy.xml")));
             new Random(7).NextBytes(package);
-            Directory.CreateDirectory(Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0"));
-            File.WriteAllBytes(Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg"), package);
+            Directory.CreateDirectory(Path.GetDirectoryName(TermPackage));
+            File.WriteAllBytes(TermPackage, package);
             // 扫描后 TermUpdater.cfg 记录的终端产品，表格为它加上列
-            Common.UpdateTermVerInfo(new List<TermInfo> { new TermInfo { ProductName = "Clisvc", HighVersion = "1.1.0.0", FileName = "Clisvc.pkg", FullFileName = Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Clisvc", "1.1.0.0", "Clisvc.pkg") } });
+            Common.UpdateTermVerInfo(new List<TermInfo> { new TermInfo { ProductName = "Clisvc", HighVersion = "1.1.0.0", FileName = "Clisvc.pkg", FullFileName = TermPackage } });
             form = Start();
         }
 

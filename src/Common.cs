@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using System.IO;
 using System.Xml;
@@ -830,6 +831,17 @@ namespace JallaVio
                 }
             }
             return string.Empty;
+        }
+        #endregion
+
+        #region 判断版本是否在更新区间中
+        /// <summary>
+        /// LowVersion 列出更新区间内的版本。只有与其中某个版本号整体相同才算在区间中，
+        /// 某个版本号的一部分（如 1.0.0 之于 1.0.0.0）或空版本都不算
+        /// </summary>
+        public static bool IsInLowVersion(string lowVersion, string version)
+        {
+            return !string.IsNullOrEmpty(version) && Array.IndexOf(Regex.Split(lowVersion, @"[^\w.]+"), version) >= 0;
         }
         #endregion
 

@@ -172,7 +172,7 @@ namespace JallaVio
                         StringBuilder sbCurrVersion = new StringBuilder();
                         if (pi.SoftGetVersion(out sbCurrVersion, 255, false))
                         {
-                            if (lowVersion.Contains(sbCurrVersion.ToString()))//当前版本在区间范围内，此处取当前版本号
+                            if (Common.IsInLowVersion(lowVersion, sbCurrVersion.ToString()))//当前版本在区间范围内，此处取当前版本号
                             {
                                 saveFileFullPath = System.IO.Path.Combine(System.IO.Path.Combine(Common.DOWNLOAD_SITE_ROOT, productName), highVersion);
                                 Directory.CreateDirectory(saveFileFullPath);
@@ -316,7 +316,7 @@ namespace JallaVio
                 if (ti.ProductName.Equals(productName))
                 {
                     hasCode = true;
-                    if (lowVersion.Contains(ti.HighVersion))//内存版本在区间范围内
+                    if (Common.IsInLowVersion(lowVersion, ti.HighVersion))//内存版本在区间范围内
                     {
                         return true;
                     }

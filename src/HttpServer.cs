@@ -537,7 +537,7 @@ namespace JallaVio
                     string installType = dtUpdatePolicy.Rows[j]["InstallType"].ToString();
 
                     //判断是否在待更新列表中(终端没有网页浏览器，这里只判断终端产品内容)
-                    if (productType.Equals("Term") && productName1.Equals(productName) && lowVersion.Contains(nowVersion))
+                    if (productType.Equals("Term") && productName1.Equals(productName) && Common.IsInLowVersion(lowVersion, nowVersion))
                     {
                         string[] fileUrls = fileUrl.Split(';');
 

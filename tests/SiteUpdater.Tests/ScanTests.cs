@@ -81,10 +81,14 @@ namespace SiteUpdater.Tests
         [Fact]
         public void SiteProductOutsideLowVersionIsLeftAlone()
         {
-            WriteSecurity("1.5.0.0", "SITE0001");
             StartServer();
 
-            Scan();
+            // 1.0.0 只是 LowVersion 1.0.0.0 的一部分
+            foreach (string version in new[] { "1.5.0.0", "1.0.0" })
+            {
+                WriteSecurity(version, "SITE0001");
+                Scan();
+            }
 
             Assert.Contains(seen, s => s.StartsWith("Comaparing Security"));
             Assert.DoesNotContain(seen, s => s.StartsWith("DownLoading Security"));

@@ -107,6 +107,8 @@ namespace SiteUpdater.Tests
             Assert.True((DateTime.Now - Convert.ToDateTime(row.Cells["在线时间"].Value)).TotalMinutes < 1);
 
             Assert.Equal(Ack(5), Send("cmd=1&sVersion=Clisvc;9.9.9.9&sComputername=PC02&sMac=00-11-22-33-44-66", "127.0.0.3"));
+            // 1.0.0 只是 LowVersion 1.0.0.0 的一部分
+            Assert.Equal(Ack(5), Send("cmd=1&sVersion=Clisvc;1.0.0&sComputername=PC03&sMac=00-11-22-33-44-77", "127.0.0.4"));
         }
 
         [Fact]

@@ -565,7 +565,7 @@ namespace JallaVio
                 // the backup overwrites it. If it passes, the backup is refreshed to match the
                 // good file.
                 XmlStringToEncXmlFile(SITE_CONFIG, xmlSiteConfig.OuterXml);
-                if (!VerifyConfig())
+                if (!VerifyConfig(SITE_CONFIG))
                 {
                     File.Copy(SITE_CONFIG_BACKUP, SITE_CONFIG, true);
                 }
@@ -664,9 +664,7 @@ namespace JallaVio
                 }
 
                 XmlStringToEncXmlFile(TERM_UPDATER_CONFIG, xmlTermConfig.OuterXml);
-                // VerifyConfig only ever checks SITE_CONFIG, so this result does not depend on the
-                // term file that was just written.
-                if (!VerifyConfig())
+                if (!VerifyConfig(TERM_UPDATER_CONFIG))
                 {
                     File.Copy(TERM_UPDATER_CONFIG_BACKUP, TERM_UPDATER_CONFIG, true);
                 }
@@ -684,14 +682,14 @@ namespace JallaVio
 
         #region 验证修改后的文件是否合格
         /// <summary>
-        /// Only checks that SITE_CONFIG decrypts into XML that parses. LoadXml throws on null or an
-        /// empty string, so a missing file makes this return false.
+        /// Only checks that the given config file decrypts into XML that parses. LoadXml throws on
+        /// null or an empty string, so a missing file makes this return false.
         /// </summary>
-        public static bool VerifyConfig()
+        public static bool VerifyConfig(string configFile)
         {
             try
             {
-                string encXmlData = EncXmlFileToXmlString(SITE_CONFIG);
+                string encXmlData = EncXmlFileToXmlString(configFile);
                 XmlDocument xmlSiteConfig = new XmlDocument();
                 xmlSiteConfig.LoadXml(encXmlData);
                 return true;
@@ -946,8 +944,8 @@ namespace JallaVio
         #region 计算校验和
         /// <summary>
         /// Two's-complement byte checksum, returned as two lowercase hex digits. For bytes 0x01 and
-        /// 0x02 the sum is 3, and 0x100 - 3 = 0xfd gives "fd". A sum of 0 gives 0x100, which prints
-        /// as "100". An empty array throws at data[0].
+        /// 0x02 the sum is 3, and 0x100 - 3 = 0xfd gives "fd". A sum of 0 gives "00". An empty
+        /// array throws at data[0].
         /// </summary>
         public static string GetVerifySum(byte[] data)
         {
@@ -960,7 +958,7 @@ namespace JallaVio
                 sum &= 0xff;
             }
 
-            sum = 0x100 - (sum & 0xff);
+            sum = (0x100 - (sum & 0xff)) & 0xff;
             return string.Format("{0:x2}", sum);
         }
         #endregion

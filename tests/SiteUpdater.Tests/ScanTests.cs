@@ -96,6 +96,22 @@ namespace SiteUpdater.Tests
         }
 
         [Fact]
+        public void TermProductIsRecordedWhateverTheSiteConfig()
+        {
+            File.WriteAllText(Common.SITE_CONFIG, "broken");
+            foreach (string version in new[] { "1.1.0.0", "1.2.0.0" })
+                Common.UpdateTermVerInfo(new List<TermInfo> { new TermInfo { ProductName = "Clisvc", HighVersion = version, FileName = "Clisvc.pkg", FullFileName = TermPackage } });
+
+            Assert.Equal("1.2.0.0", Common.GetTermProducts().Single().HighVersion);
+        }
+
+        [Fact]
+        public void ChecksumOfBytesSummingToZeroIsTwoDigits()
+        {
+            Assert.Equal("00", Common.GetVerifySum(new byte[] { 0x80, 0x80 }));
+        }
+
+        [Fact]
         public void UnreachableServerShowsTheError()
         {
             string status = Scan();

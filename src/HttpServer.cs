@@ -66,13 +66,19 @@ namespace JallaVio
                 listener.AuthenticationSchemes = AuthenticationSchemes.Anonymous;
                 listener.Prefixes.Add(Common.LocalServerURL);
 
-                isStarted = true;
                 listener.Start();
+                isStarted = true;
             }
             catch (PlatformNotSupportedException)
             {
                 //操作系统版本不支持或操作系统组件不完整
                 OnError(this, "终端组件升级模块启动失败，可能的原因是操作系统版本不支持或操作系统组件不完整", false);
+                return;
+            }
+            catch (Exception e)
+            {
+                //端口被占用、没有权限等，监听无法启动
+                OnError(this, "终端组件升级模块启动失败，" + e.Message, false);
                 return;
             }
 

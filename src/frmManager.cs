@@ -435,9 +435,9 @@ namespace JallaVio
             else
             {
                 // Non-dialog errors only switch the tray icon to Error and put the message in its
-                // tooltip. NotifyIcon.Text accepts at most 63 characters, and longer text throws.
+                // tooltip. NotifyIcon.Text accepts at most 63 characters, so longer text is cut.
                 this.notifyIcon1.Icon = this.rm.GetObject("Error") as Icon;
-                this.notifyIcon1.Text = message;
+                this.notifyIcon1.Text = message.Length > 63 ? message.Substring(0, 63) : message;
             }
         }
 

@@ -208,6 +208,30 @@ namespace SiteUpdater.Tests
         }
 
         [Fact]
+        public void ServerThatCannotListenShowsWhyInTheTray()
+        {
+            Stop(form);
+            HttpListener taken = new HttpListener();
+            taken.Prefixes.Add(Common.LocalServerURL);
+            taken.Start();
+            Common.dsTerminals = new DataSet();
+            try
+            {
+                using (frmManager next = new frmManager())
+                {
+                    next.Show();
+                    NotifyIcon icon = (NotifyIcon)Field(next, "notifyIcon1");
+                    WaitFor(() => icon.Text.StartsWith("终端组件升级模块启动失败，"));
+                    Stop(next);
+                }
+            }
+            finally
+            {
+                taken.Close();
+            }
+        }
+
+        [Fact]
         public void ExitFromTheTrayMenuSavesEveryTerminalAsNotAllowed()
         {
             Send(Report);

@@ -104,7 +104,15 @@ namespace JallaVio
             try
             {
                 HttpListenerContext ctx = obj as HttpListenerContext;
-                AnalyseReceiveData(ctx);
+                try
+                {
+                    AnalyseReceiveData(ctx);
+                }
+                finally
+                {
+                    //未应答的请求（本机请求、无效命令、文件描述失败等）也结束应答，不让终端等到超时
+                    ctx.Response.Close();
+                }
             }
             catch (Exception e)
             {

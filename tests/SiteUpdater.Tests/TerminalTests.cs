@@ -159,10 +159,10 @@ namespace SiteUpdater.Tests
         [Fact]
         public void OwnAddressAndFilesOutsideTheTermFolderGetNoAnswer()
         {
-            Assert.Null(Send(Report, "127.0.0.1"));
+            Assert.Empty(Send(Report, "127.0.0.1"));
 
             Send(Report);
-            Assert.Null(Send("cmd=3&sProductName=Clisvc&sVersion=..&sFilename=../../net48/SiteUpdater.cfg"));
+            Assert.Empty(Send("cmd=3&sProductName=Clisvc&sVersion=..&sFilename=../../net48/SiteUpdater.cfg"));
             Assert.Null(Common.GetTerm("127.0.0.2"));
         }
 

@@ -314,6 +314,13 @@ namespace JallaVio
 
         void hs_OnRefreshTermList(object sender, JallaVio.HSArguments e)
         {
+            //终端服务线程上的报告转到界面线程处理，表格只在界面线程上修改
+            if (dgvTermialList.InvokeRequired)
+            {
+                dgvTermialList.Invoke(new HttpServer.RefreshTerminalListHandler(hs_OnRefreshTermList), sender, e);
+                return;
+            }
+
             // Serialises terminal reports with SaveTerminalList on gridLock.
             lock (gridLock)
             {
@@ -359,7 +366,7 @@ namespace JallaVio
                     // empty text.
                     Common.dsTerminals.Tables[0].Rows.Add(e.ComputerName ?? "", e.IP ?? "", e.Mac ?? "", "不允许", "", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                 }
-                else
+                else if (rowIndex != -1)
                 {
                     // Grid rows and rows of dsTerminals.Tables[0] are treated as aligned by index,
                     // so the rowIndex found in the grid also addresses the same terminal in the

@@ -7,6 +7,7 @@ using System.Net;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using JallaVio;
 using Xunit;
@@ -50,7 +51,8 @@ namespace SiteUpdater.Tests
         }
 
         /// <summary>
-        /// 终端从 127.0.0.2（或指定地址）发出请求，返回应答的字节；无应答时返回 null
+        /// 终端从 127.0.0.2（或指定地址）发出请求，返回应答的字节；无应答时返回 null。
+        /// 等待时处理界面消息：终端的报告在界面线程上处理
         /// </summary>
         static byte[] Send(string query, string from = "127.0.0.2")
         {
@@ -59,19 +61,24 @@ namespace SiteUpdater.Tests
             request.ConnectionGroupName = Guid.NewGuid().ToString();
             request.Timeout = 2000;
             request.ServicePoint.BindIPEndPointDelegate = (point, remote, retry) => new IPEndPoint(IPAddress.Parse(from), 0);
-            try
+            Task<byte[]> reply = Task.Run(() =>
             {
-                using (WebResponse response = request.GetResponse())
-                using (MemoryStream ms = new MemoryStream())
+                try
                 {
-                    response.GetResponseStream().CopyTo(ms);
-                    return ms.ToArray();
+                    using (WebResponse response = request.GetResponse())
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        response.GetResponseStream().CopyTo(ms);
+                        return ms.ToArray();
+                    }
                 }
-            }
-            catch (WebException)
-            {
-                return null;
-            }
+                catch (WebException)
+                {
+                    return null;
+                }
+            });
+            WaitFor(() => reply.IsCompleted);
+            return reply.Result;
         }
 
         DataGridViewRow Row(string ip)
@@ -109,6 +116,19 @@ namespace SiteUpdater.Tests
             Assert.Equal(Ack(5), Send("cmd=1&sVersion=Clisvc;9.9.9.9&sComputername=PC02&sMac=00-11-22-33-44-66", "127.0.0.3"));
             // 1.0.0 只是 LowVersion 1.0.0.0 的一部分
             Assert.Equal(Ack(5), Send("cmd=1&sVersion=Clisvc;1.0.0&sComputername=PC03&sMac=00-11-22-33-44-77", "127.0.0.4"));
+
+            // 再次报告刷新这一行，表格只在界面线程上修改
+            row.Cells["开机状态"].Value = "关机";
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Send(Report);
+                WaitFor(() => "开机".Equals(row.Cells["开机状态"].Value));
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
         }
 
         [Fact]

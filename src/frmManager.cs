@@ -783,6 +783,7 @@ namespace JallaVio
                 {
                     foreach (DataGridViewRow dgvr in dgvTermialList.SelectedRows)
                     {
+                        Common.dsTerminals.Tables[0].Rows.RemoveAt(dgvr.Index);//表格与终端列表按行号对应
                         dgvTermialList.Rows.Remove(dgvr);
                     }
                     MessageBox.Show("删除终端成功！", "提示", MessageBoxButtons.OK, MessageBoxIcon.Information);

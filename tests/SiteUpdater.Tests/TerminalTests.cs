@@ -228,6 +228,24 @@ namespace SiteUpdater.Tests
         }
 
         [Fact]
+        public void DeletedTerminalLeavesTheSavedList()
+        {
+            Send(Report);
+            Send(Report.Replace("PC01", "PC02"), "127.0.0.3");
+            WaitFor(() => Row("127.0.0.2") != null && Row("127.0.0.3") != null);
+            Grid(form, "dgvTermialList").ClearSelection();
+            Row("127.0.0.2").Selected = true;
+
+            CloseMessageBoxes();
+            Invoke("timiDEL_Click");
+            Invoke("saveTerminalListTimer_Tick");
+
+            Assert.Null(Row("127.0.0.2"));
+            Assert.Equal("PC02", Common.dsTerminals.Tables[0].Rows.Cast<DataRow>().Single()["终端名称"]);
+            Assert.DoesNotContain("PC01", File.ReadAllText(Common.TERM_CONFIG));
+        }
+
+        [Fact]
         public void ServerThatCannotListenShowsWhyInTheTray()
         {
             Stop(form);
@@ -275,7 +293,7 @@ namespace SiteUpdater.Tests
         }
 
         /// <summary>
-        /// 菜单处理函数弹出的提示框在其模态循环中被关闭
+        /// 菜单处理函数弹出的提示框在其模态循环中以“是”关闭，直到没有打开的提示框
         /// </summary>
         static void CloseMessageBoxes()
         {
@@ -283,9 +301,11 @@ namespace SiteUpdater.Tests
             timer.Interval = 100;
             timer.Tick += delegate
             {
-                foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
-                    open.Close();
-                timer.Dispose();
+                List<Form> open = Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList();
+                foreach (Form box in open)
+                    box.DialogResult = DialogResult.Yes;
+                if (open.Count == 0)
+                    timer.Dispose();
             };
             timer.Start();
         }

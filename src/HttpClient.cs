@@ -32,6 +32,8 @@ namespace JallaVio
         public void Dispose()
         {
             this.ScanUpdateTimer.Stop();
+            this.ScanUpdateTimer.Dispose();
+            wc.Dispose();
         }
 
         public string SiteId

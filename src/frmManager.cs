@@ -62,6 +62,7 @@ namespace JallaVio
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "iKeeper 在线升级程序", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                isRealExit = true;
                 return;
             }
 
@@ -586,8 +587,9 @@ namespace JallaVio
 
                                     // Only on exit: every table row is set to 不允许, so permission
                                     // granted in one run is not written to the file for the next.
-                                    if (isFinallySave)
-                                        Common.dsTerminals.Tables[0].Rows[i]["升级标志"] = "不允许";
+                                    // Table rows removed above shift the rest up by their count.
+                                    if (isFinallySave && oldTime.TotalDays < 7)
+                                        Common.dsTerminals.Tables[0].Rows[i - alDeleteList.Count]["升级标志"] = "不允许";
                                 }
 
                                 for (int i = 0; i < alDeleteList.Count; i++)
@@ -732,7 +734,7 @@ namespace JallaVio
         {
             while (isDownloading)
             {
-                if (downloadingIconID == 3)
+                if (downloadingIconID >= 3)
                     downloadingIconID = 0;
                 this.notifyIcon1.Icon = this.rm.GetObject("Downloading" + downloadingIconID.ToString()) as Icon;
                 downloadingIconID++;
@@ -745,6 +747,7 @@ namespace JallaVio
         {
             isDownloading = true;
             Thread t = new Thread(new ThreadStart(DisplayDownloadingIcon));
+            t.IsBackground = true;//退出时图标线程不能阻止程序结束
             t.Start();
         }
 

@@ -347,7 +347,7 @@ namespace JallaVio
 
         #region 读取终端产品列表
         /// <summary>
-        /// Each child of TermProducts must carry Name, Version and UpdateDate attributes. A missing
+        /// Each child of TermProducts must carry Name, Version, UpdateDate, Path and FileName attributes. A missing
         /// attribute throws a NullReferenceException, which is logged and turns the whole result
         /// into null.
         /// </summary>
@@ -372,6 +372,7 @@ namespace JallaVio
                         termProduct.ProductName = termProductNode.Attributes["Name"].Value;
                         termProduct.HighVersion = termProductNode.Attributes["Version"].Value;
                         termProduct.UpdateDate = termProductNode.Attributes["UpdateDate"].Value;
+                        termProduct.FullFileName = Path.Combine(termProductNode.Attributes["Path"].Value, termProductNode.Attributes["FileName"].Value);
                         termProducts.Add(termProduct);
                     }
                 }

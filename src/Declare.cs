@@ -8,10 +8,7 @@ namespace JallaVio
         {
         }
 
-        /// <summary>
-        /// Must stay equal to DATA.PACKETSIZE, which sets the marshalled length of the data array.
-        /// </summary>
-        public static readonly int PACKETSIZE = 204800;
+        public static readonly int PACKETSIZE = DATA.PACKETSIZE;
 
         // 命令码
         public enum CmdDef

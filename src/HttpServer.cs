@@ -133,13 +133,12 @@ namespace JallaVio
         /// <summary>
         /// 接收数据以及发送数据，状态机的实现部分。
         /// </summary>
-        /// <param name="obj"></param>
-        private void AnalyseReceiveData(object obj)
+        /// <param name="ctx"></param>
+        private void AnalyseReceiveData(HttpListenerContext ctx)
         {
             Declare.ACK ack;
             byte[] sendData;
 
-            HttpListenerContext ctx = obj as HttpListenerContext;
             HttpListenerRequest request = ctx.Request;
             HttpListenerResponse response = ctx.Response;
 
@@ -207,7 +206,7 @@ namespace JallaVio
                         if (!string.IsNullOrEmpty(iMp_ProductLists))
                         {
                             Declare.FILELIST fileList;
-                            fileList.cmd = 2;
+                            fileList.cmd = (int)Declare.CmdDef.MP_FILELIST;
                             fileList.sFilelist = iMp_ProductLists.ToCharArray();
                             Array.Resize<char>(ref fileList.sFilelist, 255);
                             sendData = Convertion.Struct2Bytes<Declare.FILELIST>(fileList);
@@ -217,7 +216,7 @@ namespace JallaVio
                         {
                             //带有 升级标志为禁止 的终端的升级产品列表为空
                             Declare.ACK ack1;
-                            ack1.cmd = 5;
+                            ack1.cmd = (int)Declare.CmdDef.MP_REFUSE;
                             ack1.nID = 0;
                             sendData = Convertion.Struct2Bytes<Declare.ACK>(ack1);
                             Send(response, sendData);
@@ -227,7 +226,7 @@ namespace JallaVio
                     {
                         //已发送完所有升级包信息 或者 当前终端与服务器版本一致
                         Declare.ACK ack2;
-                        ack2.cmd = 5;
+                        ack2.cmd = (int)Declare.CmdDef.MP_REFUSE;
                         ack2.nID = 0;
                         sendData = Convertion.Struct2Bytes<Declare.ACK>(ack2);
                         Send(response, sendData);
@@ -300,7 +299,7 @@ namespace JallaVio
                         if (ack.nID < tEntity.PacketCount)
                         {
                             Declare.DATA data;
-                            data.cmd = 8;
+                            data.cmd = (int)Declare.CmdDef.MP_DATA;
                             data.data = GetBlockFromFile(tEntity.FullFileName, ack.nID, out data.nPacketSize);
                             data.nID = ack.nID;
 
@@ -309,7 +308,7 @@ namespace JallaVio
                         else//发送结束
                         {
                             Declare.ACK ack1;//在网络间传递时，结构体需要固定长度
-                            ack1.cmd = 9;
+                            ack1.cmd = (int)Declare.CmdDef.MP_OVER;
                             ack1.nID = 0;
                             sendData = Convertion.Struct2Bytes<Declare.ACK>(ack1);
                             LogWriter.WriteLog(LogWriter.LogTypeEnum.TERM_LOG, "完成向终端： " + ipEndPoint + " 下发新版本 ["
@@ -445,7 +444,7 @@ namespace JallaVio
                     packetCount++;
                 }
 
-                accept.cmd = 4;
+                accept.cmd = (int)Declare.CmdDef.MP_ACCEPT;
                 accept.nFileLength = fileInfo.Length;
                 accept.nPacketCount = packetCount;
                 accept.nPacketSize = Declare.PACKETSIZE;

@@ -501,7 +501,7 @@ namespace JallaVio
                 {
                     foreach (XmlNode siteProductNode in configNode.ChildNodes)
                     {
-                        if (siteProductNode.Attributes["Name"].Value.ToString().Equals(ProductName))
+                        if (siteProductNode.Attributes["Name"].Value.Equals(ProductName))
                         {
                             SiteProduct = new SiteProduct();
                             SiteProduct.Name = siteProductNode.Attributes["Name"].Value;
@@ -547,7 +547,7 @@ namespace JallaVio
                     {
                         string oldVersion = siteProductNode.Attributes["Version"].Value;
                         ProductInfo productInfo = new ProductInfo();
-                        if (productInfo.LoadProduct(siteProductNode.Attributes["Name"].Value.ToString()))
+                        if (productInfo.LoadProduct(siteProductNode.Attributes["Name"].Value))
                         {
                             StringBuilder szVer = new StringBuilder();
                             if (productInfo.SoftGetVersion(out szVer, 255, false))
@@ -613,20 +613,20 @@ namespace JallaVio
                         XmlNodeList xnl = xmlTermConfig.GetElementsByTagName("TermProducts");
                         foreach (XmlNode configNode in xnl)
                         {
-                            foreach (XmlNode siteProductNode in configNode.ChildNodes)
+                            foreach (XmlNode termProductNode in configNode.ChildNodes)
                             {
                                 // Every product with a matching name is updated, not just the
                                 // first. FileName and Path must already exist as attributes on the
                                 // node, or assigning them throws.
-                                if (term.ProductName.Equals(siteProductNode.Attributes["Name"].Value.ToString()))
+                                if (term.ProductName.Equals(termProductNode.Attributes["Name"].Value))
                                 {
                                     ProductVerExisted = true;
-                                    if (!siteProductNode.Attributes["Version"].Value.Equals(term.HighVersion))
+                                    if (!termProductNode.Attributes["Version"].Value.Equals(term.HighVersion))
                                     {
-                                        siteProductNode.Attributes["Version"].Value = term.HighVersion;
-                                        siteProductNode.Attributes["FileName"].Value = term.FileName;
-                                        siteProductNode.Attributes["Path"].Value = Path.GetDirectoryName(term.FullFileName);
-                                        siteProductNode.Attributes["UpdateDate"].Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                                        termProductNode.Attributes["Version"].Value = term.HighVersion;
+                                        termProductNode.Attributes["FileName"].Value = term.FileName;
+                                        termProductNode.Attributes["Path"].Value = Path.GetDirectoryName(term.FullFileName);
+                                        termProductNode.Attributes["UpdateDate"].Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                     }
                                 }
                             }
@@ -637,7 +637,7 @@ namespace JallaVio
                             // New products are appended to the first TermProducts element. If the
                             // document has none, this is null and AppendChild throws, which is
                             // caught and logged.
-                            XmlNode termPoductListNode = xmlTermConfig.GetElementsByTagName("TermProducts")[0];
+                            XmlNode termProductListNode = xmlTermConfig.GetElementsByTagName("TermProducts")[0];
                             XmlNode termProductNode = xmlTermConfig.CreateNode(System.Xml.XmlNodeType.Element, "Product", "");
                             XmlAttribute attr = null;
                             attr = xmlTermConfig.CreateAttribute("Version");
@@ -659,7 +659,7 @@ namespace JallaVio
                             attr = xmlTermConfig.CreateAttribute("UpdateDate");
                             attr.Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                             termProductNode.Attributes.SetNamedItem(attr);
-                            termPoductListNode.AppendChild(termProductNode);
+                            termProductListNode.AppendChild(termProductNode);
                         }
                     }
                 }
@@ -691,8 +691,8 @@ namespace JallaVio
             try
             {
                 string encXmlData = EncXmlFileToXmlString(configFile);
-                XmlDocument xmlSiteConfig = new XmlDocument();
-                xmlSiteConfig.LoadXml(encXmlData);
+                XmlDocument xmlConfig = new XmlDocument();
+                xmlConfig.LoadXml(encXmlData);
                 return true;
             }
             catch
@@ -736,7 +736,6 @@ namespace JallaVio
                 // when it infers none.
                 XmlReader xmlReader = System.Xml.XmlReader.Create(new StringReader(doc.OuterXml));
                 DataSet myDataSet = new DataSet();
-                DataTable dt = new DataTable();
                 myDataSet.ReadXml(xmlReader);
                 xmlReader.Close();
                 if (myDataSet.Tables.Count > 0)
@@ -925,7 +924,7 @@ namespace JallaVio
         {
             try
             {
-                string clrVersion = System.Environment.OSVersion.ToString();
+                string platformVersion = System.Environment.OSVersion.ToString();
                 ManagementObjectSearcher ms = new ManagementObjectSearcher(new SelectQuery("Win32_OperatingSystem"));
                 ManagementObjectCollection moc = ms.Get();
                 string OSVersion = null;
@@ -933,7 +932,7 @@ namespace JallaVio
                 {
                     OSVersion = mo.GetPropertyValue("Caption").ToString();
                 }
-                return OSVersion + " [" + clrVersion + "]";
+                return OSVersion + " [" + platformVersion + "]";
             }
             catch
             {
@@ -975,8 +974,8 @@ namespace JallaVio
             xmlDoc.AppendChild(xmlDoc.CreateNode(XmlNodeType.XmlDeclaration, "", ""));
             xmlDoc.AppendChild(xmlDoc.CreateElement("config"));
 
-            XmlElement root1 = xmlDoc.CreateElement("TermProducts");
-            xmlDoc.DocumentElement.AppendChild(root1);
+            XmlElement termProductListNode = xmlDoc.CreateElement("TermProducts");
+            xmlDoc.DocumentElement.AppendChild(termProductListNode);
 
             foreach (TermInfo term in termlist)
             {
@@ -1001,7 +1000,7 @@ namespace JallaVio
                 attr = xmlDoc.CreateAttribute("UpdateDate");
                 attr.Value = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 termProductNode.Attributes.SetNamedItem(attr);
-                root1.AppendChild(termProductNode);
+                termProductListNode.AppendChild(termProductNode);
             }
         }
         #endregion

@@ -307,17 +307,17 @@ namespace JallaVio
         private bool CompareTermVersion(string productName, string lowVersion)
         {
             //比较内存产品版本更符合逻辑
-            List<TermInfo> l = Common.GetTermProducts();
-            if (l == null)
+            List<TermInfo> termProducts = Common.GetTermProducts();
+            if (termProducts == null)
             {
                 return true;
             }
-            bool hasCode = false;
-            foreach (TermInfo ti in l)
+            bool hasProduct = false;
+            foreach (TermInfo ti in termProducts)
             {
                 if (ti.ProductName.Equals(productName))
                 {
-                    hasCode = true;
+                    hasProduct = true;
                     if (Common.IsInLowVersion(lowVersion, ti.HighVersion))//内存版本在区间范围内
                     {
                         return true;
@@ -331,7 +331,7 @@ namespace JallaVio
                     }
                 }
             }
-            if (!hasCode)
+            if (!hasProduct)
             {
                 return true;//内存无该产品记录，允许下载
             }
@@ -404,11 +404,11 @@ namespace JallaVio
         private bool CompareFileVerifySum(string localfile,string remoteFile)
         {
           
-            string localMD5= Common.GetVerifySum(File.ReadAllBytes(localfile));
+            string localVerifySum = Common.GetVerifySum(File.ReadAllBytes(localfile));
 
             string responseString = wc.DownloadString(Common.SiteServerURL + "?file=" + remoteFile);
 
-            return localMD5.Equals(responseString);
+            return localVerifySum.Equals(responseString);
 
         }
     }

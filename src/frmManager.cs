@@ -107,13 +107,13 @@ namespace JallaVio
                 List<TermInfo> termProductInfo = Common.GetTermProducts();
                 if (termProductInfo != null)
                 {
-                    foreach (TermInfo md in termProductInfo)
+                    foreach (TermInfo termProduct in termProductInfo)
                     {
                         // Each product takes two adjacent columns: the version column, then its
                         // status column. hs_OnRefreshTermList writes the status at version index +
                         // 1, so nothing may be inserted between the pair.
-                        dgvTermialList.Columns.Add(md.ProductName, Common.GetProductCHNName(md.ProductName));
-                        dgvTermialList.Columns.Add(md.ProductName + "升级状态", "升级状态");
+                        dgvTermialList.Columns.Add(termProduct.ProductName, Common.GetProductCHNName(termProduct.ProductName));
+                        dgvTermialList.Columns.Add(termProduct.ProductName + "升级状态", "升级状态");
                     }
                 }
 

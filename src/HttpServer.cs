@@ -263,27 +263,27 @@ namespace JallaVio
 
                 #region 接收到终端请求一个文件的描述信息
                 case Declare.CmdDef.MP_REQUEST:
-                    Declare.REQUEST request1 = new Declare.REQUEST();
-                    request1.sProductName = request.QueryString["sProductName"];
-                    request1.sVersion = request.QueryString["sVersion"];
-                    request1.sFilename = request.QueryString["sFilename"];
+                    Declare.REQUEST mpRequest = new Declare.REQUEST();
+                    mpRequest.sProductName = request.QueryString["sProductName"];
+                    mpRequest.sVersion = request.QueryString["sVersion"];
+                    mpRequest.sFilename = request.QueryString["sFilename"];
 
-                    SendFileDescribe(response, ipEndPoint, request1);//传递返回的包大小、包数量等结构体信息
-                    TermLowVersion iTlv = Common.GetTermLowVersion(ipEndPoint, request1.sProductName);//向界面发送消息，描述终端升级信息
+                    SendFileDescribe(response, ipEndPoint, mpRequest);//传递返回的包大小、包数量等结构体信息
+                    TermLowVersion iTlv = Common.GetTermLowVersion(ipEndPoint, mpRequest.sProductName);//向界面发送消息，描述终端升级信息
                     if (iTlv != null)
                     {
                         HSArguments ex1 = new HSArguments();
                         ex1.IP = ipEndPoint;
                         ex1.ComputerName = iTlv.ComputerName;
-                        ex1.ProductName = request1.sProductName;
+                        ex1.ProductName = mpRequest.sProductName;
                         ex1.LowVersion = iTlv.LowVersion;
-                        ex1.HighVersion = request1.sVersion;
+                        ex1.HighVersion = mpRequest.sVersion;
                         ex1.UpdateStatus = HSArguments.UpdateStatusEnum.Ready;
                         OnRefreshTermList(this, ex1);
                     }
 
                     LogWriter.WriteLog(LogWriter.LogTypeEnum.TERM_LOG, "向终端下发新版本 [终端IP："
-                        + ipEndPoint + "   产品名称：" + request1.sProductName + "   版本号：" + request1.sVersion + "]");
+                        + ipEndPoint + "   产品名称：" + mpRequest.sProductName + "   版本号：" + mpRequest.sVersion + "]");
                     break;
                 #endregion
 
@@ -540,7 +540,7 @@ namespace JallaVio
                 //针对每一个要升级的产品，进行检查，判断是否应该进行升级
                 for (int j = 0; j < dtUpdatePolicy.Rows.Count; j++)
                 {
-                    string productName1 = dtUpdatePolicy.Rows[j]["ProductName"].ToString();
+                    string policyProductName = dtUpdatePolicy.Rows[j]["ProductName"].ToString();
                     string productType = dtUpdatePolicy.Rows[j]["ProductType"].ToString();
                     string lowVersion = dtUpdatePolicy.Rows[j]["LowVersion"].ToString();
                     string highVersion = dtUpdatePolicy.Rows[j]["HighVersion"].ToString();
@@ -550,11 +550,11 @@ namespace JallaVio
                     string installType = dtUpdatePolicy.Rows[j]["InstallType"].ToString();
 
                     //判断是否在待更新列表中(终端没有网页浏览器，这里只判断终端产品内容)
-                    if (productType.Equals("Term") && productName1.Equals(productName) && Common.IsInLowVersion(lowVersion, nowVersion))
+                    if (productType.Equals("Term") && policyProductName.Equals(productName) && Common.IsInLowVersion(lowVersion, nowVersion))
                     {
                         string[] fileUrls = fileUrl.Split(';');
 
-                        fileLst = fileLst + productName1 + ";" + highVersion + ";" + installType + ";" + executeFileName + ";" + parameter
+                        fileLst = fileLst + policyProductName + ";" + highVersion + ";" + installType + ";" + executeFileName + ";" + parameter
                                                 + ";" + fileUrls.Length.ToString() + ";";
                         for (int k = 0; k < fileUrls.Length; k++)//可能会有多个包文件
                         {

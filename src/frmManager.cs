@@ -412,16 +412,25 @@ namespace JallaVio
                             break;
                         case JallaVio.HSArguments.UpdateStatusEnum.Ready:
                             // For these statuses e.ProductName is used whole as one column name,
-                            // so it has to name a single product.
-                            dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "准备升级";
+                            // so it has to name a single product. A product that a scan recorded
+                            // after the start has no column until the next start, so its status
+                            // is not shown.
+                            if (indexGroup[0] != -1)
+                                dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "准备升级";
                             break;
                         case JallaVio.HSArguments.UpdateStatusEnum.Updating:
-                            dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "正在升级";
-                            dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Style.ForeColor = Color.Green;
+                            if (indexGroup[0] != -1)
+                            {
+                                dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "正在升级";
+                                dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Style.ForeColor = Color.Green;
+                            }
                             break;
                         case JallaVio.HSArguments.UpdateStatusEnum.Updated:
-                            dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "升级完成";
-                            dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Style.ForeColor = Color.Blue;
+                            if (indexGroup[0] != -1)
+                            {
+                                dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Value = "升级完成";
+                                dgvTermialList.Rows[rowIndex].Cells[e.ProductName + "升级状态"].Style.ForeColor = Color.Blue;
+                            }
 
                             // A finished update withdraws permission in both grid and table, so
                             // the terminal must be allowed again before its next update.

@@ -160,8 +160,9 @@ namespace SiteUpdater.Tests
 
             // 启动后扫描才记录的产品在表格中没有列，传输完成后仍收回升级许可
             Common.XmlStringToEncXmlFile(Common.POLICY_FILE, File.ReadAllText(Path.Combine(Application.StartupPath, "Policy.xml")).Replace("Clisvc", "Newsvc"));
-            Directory.CreateDirectory(Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Newsvc", "1.1.0.0"));
-            File.Copy(TermPackage, Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Newsvc", "1.1.0.0", "Newsvc.pkg"));
+            string newPackage = Path.Combine(Common.DOWNLOAD_TERM_ROOT, "Newsvc", "1.1.0.0", "Newsvc.pkg");
+            Directory.CreateDirectory(Path.GetDirectoryName(newPackage));
+            File.Copy(TermPackage, newPackage);
             Common.dsTerminals.Tables[0].Rows[row.Index]["升级标志"] = row.Cells["升级标志"].Value = "允许";
             Send(Report.Replace("Clisvc", "Newsvc"));
             Send("cmd=3&sProductName=Newsvc&sVersion=1.1.0.0&sFilename=Newsvc.pkg");
